@@ -1,0 +1,18 @@
+// Stand-in for the Windows event log API (System.Diagnostics.Eventing.Reader) that Mono lacks:
+// it reads the same local store through System.Diagnostics.EventLog.
+using System.Collections.Generic;
+
+namespace System.Diagnostics.Eventing.Reader {
+    public class EventLogSession {
+        /// <summary>
+        /// The logs in the store.
+        /// </summary>
+        public IEnumerable<string> GetLogNames() {
+            var aLogNames = new List<string>();
+            foreach (EventLog aEventLog in EventLog.GetEventLogs()) {
+                aLogNames.Add(aEventLog.Log);
+            }
+            return aLogNames;
+        }
+    }
+}

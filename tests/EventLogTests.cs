@@ -81,12 +81,13 @@ namespace lorrevia.com.Bridge.Common.Tests {
         public void BuildsFromEventRecordByLevelOrAuditKeyword() {
             doWriteAuditLog("RecordLog");
             doWriteAuditLog("Security");
+            EventLogData[] aRecordLogDatas = doReadRecords("RecordLog");
 
             Assert.Equal(new[] { EventLogData.EntryTypeCode.LogAlways, EventLogData.EntryTypeCode.LogAlways, EventLogData.EntryTypeCode.Error,
-                EventLogData.EntryTypeCode.Warning, EventLogData.EntryTypeCode.Information }, doReadRecords("RecordLog").Select(d => d.EntryType).ToArray());
+                EventLogData.EntryTypeCode.Warning, EventLogData.EntryTypeCode.Information }, aRecordLogDatas.Select(d => d.EntryType).ToArray());
             Assert.Equal(new[] { EventLogData.EntryTypeCode.FailureAudit, EventLogData.EntryTypeCode.SuccessAudit, EventLogData.EntryTypeCode.Unknown,
                 EventLogData.EntryTypeCode.Unknown, EventLogData.EntryTypeCode.Unknown }, doReadRecords("Security").Select(d => d.EntryType).ToArray());
-            Assert.Equal(1025, doReadRecords("RecordLog")[0].MessageCD);
+            Assert.Equal(1025, aRecordLogDatas[0].MessageCD);
         }
 
         private static EventLogData[] doReadRecords(string inLogName) {

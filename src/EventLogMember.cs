@@ -32,16 +32,18 @@ namespace lorrevia.com.Bridge.Common
                     // Windows10/WindowsServer2016
                     if (EventLogData.APIType == EventLogData.APITypeCode.Type2)
                     {
-                        var aEventLogSession = new EventLogSession();
-                        aEventLogSession.GetLogNames();
-
-                        // Newer-API names are added only if they are enabled, backed by .evtx, and
-                        // not already present when compared case-insensitively.
-                        foreach (string aLogName in aEventLogSession.GetLogNames())
+                        using (var aEventLogSession = new EventLogSession())
                         {
-                            if (doCheckEventLogConfiguration(aLogName))
+                            aEventLogSession.GetLogNames();
+
+                            // Newer-API names are added only if they are enabled, backed by .evtx, and
+                            // not already present when compared case-insensitively.
+                            foreach (string aLogName in aEventLogSession.GetLogNames())
                             {
-                                if (!doFindLogName(aEventLogMembers, aLogName)) aEventLogMembers.Add(new EventLogMember(aLogName));
+                                if (doCheckEventLogConfiguration(aLogName))
+                                {
+                                    if (!doFindLogName(aEventLogMembers, aLogName)) aEventLogMembers.Add(new EventLogMember(aLogName));
+                                }
                             }
                         }
                     }
@@ -128,7 +130,10 @@ namespace lorrevia.com.Bridge.Common
 
             foreach (EventLog aEventLog in EventLog.GetEventLogs())
             {
-                aEventLogMembers.Add(new EventLogMember(aEventLog.Log, aEventLog.LogDisplayName));
+                using (aEventLog)
+                {
+                    aEventLogMembers.Add(new EventLogMember(aEventLog.Log, aEventLog.LogDisplayName));
+                }
             }
 
             // 返却

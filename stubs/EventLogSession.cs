@@ -3,16 +3,19 @@
 using System.Collections.Generic;
 
 namespace System.Diagnostics.Eventing.Reader {
-    public class EventLogSession {
+    public class EventLogSession : IDisposable {
         /// <summary>
         /// The logs in the store.
         /// </summary>
         public IEnumerable<string> GetLogNames() {
             var aLogNames = new List<string>();
             foreach (EventLog aEventLog in EventLog.GetEventLogs()) {
-                aLogNames.Add(aEventLog.Log);
+                using (aEventLog) aLogNames.Add(aEventLog.Log);
             }
             return aLogNames;
+        }
+
+        public void Dispose() {
         }
     }
 }

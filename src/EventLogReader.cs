@@ -74,8 +74,7 @@ namespace lorrevia.com.Bridge.Common
                 }
                 else
                 {
-                    EventLogData aEventLogData = new EventLogData(aEventRecord);
-                    return aEventLogData;
+                    return new EventLogData(aEventRecord);
                 }
             }
             else
@@ -87,8 +86,7 @@ namespace lorrevia.com.Bridge.Common
                 }
                 else
                 {
-                    EventLogData aEventLogData = new EventLogData(m_LogName, m_EventLog.Entries[m_EventLogCurrentIndex]);
-                    return aEventLogData;
+                    return new EventLogData(m_LogName, m_EventLog.Entries[m_EventLogCurrentIndex]);
                 }
             }
         }

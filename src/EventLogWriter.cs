@@ -27,8 +27,7 @@ namespace lorrevia.com.Bridge.Common {
                     // A failure is ignored if the source exists afterwards, because another writer
                     // may have created it concurrently.
                     if (!System.Diagnostics.EventLog.SourceExists(inEventSource)) {
-                        var aUserException = new UserException("CreateEventError:" + inEventSource + "/" + inEventType + System.Environment.NewLine + System.Environment.NewLine + UserException.GetExceptionMessage(e));
-                        throw aUserException;
+                        throw new UserException("CreateEventError:" + inEventSource + "/" + inEventType + System.Environment.NewLine + System.Environment.NewLine + UserException.GetExceptionMessage(e));
                     }
                 }
             }

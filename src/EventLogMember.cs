@@ -34,8 +34,6 @@ namespace lorrevia.com.Bridge.Common
                     {
                         using (var aEventLogSession = new EventLogSession())
                         {
-                            aEventLogSession.GetLogNames();
-
                             // Newer-API names are added only if they are enabled, backed by .evtx, and
                             // not already present when compared case-insensitively.
                             foreach (string aLogName in aEventLogSession.GetLogNames())

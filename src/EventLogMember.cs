@@ -28,7 +28,7 @@ namespace lorrevia.com.Bridge.Common
                     var aEventLogMembers = doGetEventMemberList_OldAPI();
 
                     // Windows7/WindowsServer2008/Vista
-                    // Windosw8.1/WindowsServer2012/8
+                    // Windows8.1/WindowsServer2012/8
                     // Windows10/WindowsServer2016
                     if (EventLogData.APIType == EventLogData.APITypeCode.Type2)
                     {
@@ -161,7 +161,7 @@ namespace lorrevia.com.Bridge.Common
                 return true;
             }
 
-            //' 標準 Windows EventLog (Vistaまで使用された)
+            // 標準 Windows EventLog (Vistaまで使用された)
             if (string.Compare(inLogName, "setup", true) == 0)
             {
                 return true;
@@ -209,8 +209,7 @@ namespace lorrevia.com.Bridge.Common
                 }
             }
 
-            int aCompareResult;
-            aCompareResult = string.Compare(inX.LogDisplayName, inY.LogDisplayName);
+            int aCompareResult = string.Compare(inX.LogDisplayName, inY.LogDisplayName);
             if (aCompareResult != 0) return aCompareResult;
             return string.Compare(inX.LogName, inY.LogName);
         }

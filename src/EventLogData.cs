@@ -22,15 +22,15 @@ namespace lorrevia.com.Bridge.Common {
         /// of records already encoded.
         /// </summary>
         public enum EntryTypeCode : int {
-            Unknown = 0x0,
-            Information = 0xa,
-            Warning = 0x14,
-            Error = 0x1e,
-            SuccessAudit = 0x64,
-            FailureAudit = 0x6e,
-            LogAlways = 0xc8,
-            Verbose = 0xd2,
-            Critical = 0xdc
+            Unknown = 0,
+            Information = 10,
+            Warning = 20,
+            Error = 30,
+            SuccessAudit = 100,
+            FailureAudit = 110,
+            LogAlways = 200,
+            Verbose = 210,
+            Critical = 220
         }
         //########################################################
 

@@ -2,7 +2,7 @@ using System;
 
 namespace lorrevia.com.Bridge.Common.Example {
     /// <summary>
-    /// Runs each job of the library from the command line.
+    /// Runs each feature of the library from the command line.
     /// </summary>
     public class Program {
         private static readonly string s_Usage = "Usage: mono EventLogExample.exe write <source> <Information|Warning|Error> <code> <message>"
